@@ -116,7 +116,7 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform found = this;
-			foreach (var part in name.Split('/')) found = found?.children.FirstOrDefault(c => c.name == part);
+			foreach (var part in name.Split('/')) found = found?.children.FirstOrDefault(c => c.gameObject.name == part);
 			return found;
 		}
 	}

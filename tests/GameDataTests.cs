@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,28 +8,20 @@ public class GameDataTests
 	public GameDataTests()
 	{
 		Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
-		Engine.Reset();
-	}
-
-	static GameData Start()
-	{
-		Engine.Reset();
-		new GameObject("GameData", typeof(GameData));
-		Engine.Frame();
-		return GameData.instance;
 	}
 
 	[Fact]
 	public void SavedUserDataIsReadBackAtTheNextStart()
 	{
-		var first = Start();
+		Host.Start();
+		var first = GameData.instance;
 		first.UserData.Cash = 12500;
 		first.UserData.OpenBalls = "0,2";
 		first.SaveUserData();
 
-		var next = Start();
-		Assert.NotSame(first, next);
-		Assert.Equal(12500, next.UserData.Cash);
-		Assert.Equal("0,2", next.UserData.OpenBalls);
+		Host.Start();
+		Assert.NotSame(first, GameData.instance);
+		Assert.Equal(12500, GameData.instance.UserData.Cash);
+		Assert.Equal("0,2", GameData.instance.UserData.OpenBalls);
 	}
 }
