@@ -78,12 +78,12 @@ public class FreeCashController : MonoBehaviour {
 			});
 		}		
 
-		// Runs every physics step while videoRewarded stays positive, adding that cash and saving
-		// again each step.
+		// A reward that the ad service reports is added once, then cleared.
 		if (GameData.videoRewarded > 0) {
 
 			MoneyEffect.GetComponent<ParticleSystem> ().Play ();
 			GameData.UserData.Cash += GameData.videoRewarded;
+			GameData.videoRewarded = 0;
 			GameData.SaveUserData ();
 		}
 
@@ -91,6 +91,7 @@ public class FreeCashController : MonoBehaviour {
 
 	public void InviteAFriendBonus()
 	{
+		CollectBonus(InviteFB, GameData.InviteBonusPerFriend);
 	}
 
 	public void CollectDailyBonus()
@@ -119,7 +120,16 @@ public class FreeCashController : MonoBehaviour {
 
 	public void CollectShareBonus()
 	{
+		CollectBonus(ShareFB, GameData.FacebookShareBonus);
+	}
 
+	private void CollectBonus(RectTransform item, int bonus)
+	{
+		GameData.UserData.Cash += bonus;
+		item.Find("Collect").GetComponent<Button>().interactable = false;
+		MoneyEffect.GetComponent<ParticleSystem>().Play();
+		AudioManager.instance.PlaySoundEffect(AudioManager.SoundEffects.Money);
+		GameData.SaveUserData();
 	}
 
 

@@ -91,9 +91,7 @@ public class MenuManager : MonoBehaviour {
 		} 
 		else 
 		{
-			// The button is hidden in both branches, so the listener below only runs if something
-			// else activates it.
-			FBConnectButton.gameObject.SetActive (false);
+			FBConnectButton.gameObject.SetActive (true);
 
 			FBConnectButton.onClick.AddListener(()=>
 				{
