@@ -52,7 +52,7 @@ public static class Host
 		{
 			case "click":
 				var button = GameObject.Find(word[1]);
-				if (button != null && button.activeInHierarchy && button.GetComponent<Button>()?.interactable == true) button.GetComponent<Button>().onClick.Invoke();
+				if (button?.GetComponent<Button>()?.interactable == true) button.GetComponent<Button>().onClick.Invoke();
 				else Console.WriteLine("can't press " + word[1]);
 				break;
 			case "key": Engine.Press(Enum.Parse<KeyCode>(word[1])); break;

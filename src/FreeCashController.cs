@@ -146,7 +146,7 @@ public class FreeCashController : MonoBehaviour {
 		if (DailytimeDiference < 24) 
 		{
 
-			TimeSpan timeLeft = TimeSpan.FromHours(24 - DailytimeDiference);
+			TimeSpan timeLeft = TimeSpan.FromMinutes(Math.Round((24 - DailytimeDiference) * 60));
 
 			DailyBonus.Find("Collect").GetComponent<Button>().interactable = false;
 			DailyBonus.Find("Collect").Find("Text").GetComponent<Text>().color = Color.gray;

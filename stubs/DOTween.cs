@@ -50,10 +50,10 @@ namespace DG.Tweening
 	public static class ShortcutExtensions
 	{
 		public static Tween DOAnchorPosX(this RectTransform target, float endValue, float duration) =>
-			new Tween(target, duration, () => target.anchoredPosition = new Vector2(endValue, target.anchoredPosition.y));
+			new Tween(target, duration, () => target.localPosition.x = endValue);
 
 		public static Tween DOAnchorPosY(this RectTransform target, float endValue, float duration) =>
-			new Tween(target, duration, () => target.anchoredPosition = new Vector2(target.anchoredPosition.x, endValue));
+			new Tween(target, duration, () => target.localPosition.y = endValue);
 
 		public static Tween DOScale(this Transform target, Vector3 endValue, float duration) =>
 			new Tween(target, duration, () => target.localScale = endValue);

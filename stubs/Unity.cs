@@ -73,7 +73,8 @@ namespace UnityEngine
 		{
 			var path = name.Split('/', 2);
 			var root = Engine.All.FirstOrDefault(g => g.name == path[0] && g.activeInHierarchy);
-			return path.Length == 1 || root == null ? root : root.transform.Find(path[1])?.gameObject;
+			var found = path.Length == 1 || root == null ? root : root.transform.Find(path[1])?.gameObject;
+			return found?.activeInHierarchy == true ? found : null;
 		}
 	}
 
@@ -121,14 +122,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class RectTransform : Transform
-	{
-		public Vector2 anchoredPosition
-		{
-			get => new Vector2(localPosition.x, localPosition.y);
-			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-		}
-	}
+	public class RectTransform : Transform { }
 
 	public class Camera : Component { }
 	public class Texture : Object { }
@@ -156,12 +150,6 @@ namespace UnityEngine
 		public bool loop, isPlaying;
 		public void Play() { isPlaying = true; }
 		public void PlayOneShot(AudioClip clip) { this.clip = clip; Play(); }
-	}
-
-	public struct Vector2
-	{
-		public float x, y;
-		public Vector2(float x, float y) { this.x = x; this.y = y; }
 	}
 
 	public struct Vector3
