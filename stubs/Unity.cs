@@ -63,7 +63,6 @@ namespace UnityEngine
 		void Attach(Component component) { component.gameObject = this; this.components.Add(component); }
 
 		public Transform transform => (Transform)components[0];
-		public bool activeSelf => active;
 		public bool activeInHierarchy => active && !ended && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 		public void SetActive(bool value) { active = value; }
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
@@ -110,7 +109,6 @@ namespace UnityEngine
 			set { parentTransform?.children.Remove(this); parentTransform = value; value?.children.Add(this); }
 		}
 
-		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public Transform FindChild(string name) => Find(name);
 
