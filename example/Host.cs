@@ -51,8 +51,8 @@ public static class Host
 		switch (word.FirstOrDefault())
 		{
 			case "click":
-				var button = GameObject.Find(word[1]);
-				if (button?.GetComponent<Button>()?.interactable == true) button.GetComponent<Button>().onClick.Invoke();
+				var button = GameObject.Find(word[1])?.GetComponent<Button>();
+				if (button?.interactable == true) button.onClick.Invoke();
 				else Console.WriteLine("can't press " + word[1]);
 				break;
 			case "key": Engine.Press(Enum.Parse<KeyCode>(word[1])); break;
