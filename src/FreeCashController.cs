@@ -68,7 +68,7 @@ public class FreeCashController : MonoBehaviour {
 		GetComponent<RectTransform>().DOAnchorPosX(0, 0.15f).SetDelay(0.2f);
 	}
 
-	void FixedUpdate(){
+	void Update(){
 
 		if (Input.GetKeyDown(KeyCode.Escape)){
 			AudioManager.instance.PlaySoundEffect (AudioManager.SoundEffects.Dialog);

@@ -154,10 +154,10 @@ public class GameOverController : MonoBehaviour
         while(time > 0)
         {
             time -= Time.deltaTime;
-            // Each frame removes cash/(time*8); as time nears zero the step grows, so the shown
-            // number races toward zero and can overshoot below it on the last frames.
-            maxCash -= maxCash / (time * 8);
-            maxPoints -= maxPoints / (time * 8);
+            // Each frame removes cash/(time*8); as time nears zero the step grows, up to the whole
+            // rest, so the shown number races toward zero and stops there.
+            maxCash -= maxCash / Mathf.Max(time * 8, 1);
+            maxPoints -= maxPoints / Mathf.Max(time * 8, 1);
             if(GameData.GameMode == GameData.GameModes.VSCPU)
             {
                 Awards.GetComponent<Text>().text = Mathf.RoundToInt(maxCash).ToString() + "\n\r" + Mathf.RoundToInt(maxPoints).ToString();

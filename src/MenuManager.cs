@@ -254,6 +254,7 @@ public class MenuManager : MonoBehaviour {
 			CollectButton.FindChild ("Rays").transform.DOLocalRotate (new Vector3 (0, 0, -360), 5, RotateMode.LocalAxisAdd).SetEase (Ease.Linear).SetLoops (-1);
 
 			CollectButton.GetComponent<Button>().onClick.AddListener(()=>{
+				CollectButton.GetComponent<Button>().interactable = false;
 				// Cash is added on click but saved only after the closing tween, so leaving the
 				// scene within that delay loses it.
 				GameData.UserData.Cash += GameData.FacebookConnectBonus;

@@ -165,7 +165,7 @@ namespace UnityEngine
 		public static Color gray => new Color(0.5f, 0.5f, 0.5f);
 	}
 
-	public static class Mathf { public static int RoundToInt(float f) => (int)Math.Round(f); }
+	public static class Mathf { public static int RoundToInt(float f) => (int)Math.Round(f); public static float Max(float a, float b) => Math.Max(a, b); }
 	public static class Time { public static float deltaTime => 0.02f; }
 	public static class Screen { public static int width => 1280; public static int height => 720; }
 	public enum KeyCode { Escape }

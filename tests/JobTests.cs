@@ -116,7 +116,7 @@ public class JobTests
 		const string collect = "click Canvas/CollectDialog(Clone)/CollectPanel/CollectButton";
 		Play(null, "facebook");
 		Assert.Equal("2,500", Text(collect.Substring(6) + "/Text"));
-		Host.Run(collect);
+		Get<Button>(collect.Substring(6)).onClick.Invoke();
 		Host.Run(collect);
 		Assert.Contains("can't press", output.ToString());
 		Assert.Equal(2500, Saved.Cash);
