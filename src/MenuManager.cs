@@ -161,26 +161,26 @@ public class MenuManager : MonoBehaviour {
 	public void ChangeBall(bool next)
 	{
 
-		string[] N = GameData.UserData.OpenBalls.Split(',');
+		string[] openBalls = GameData.UserData.OpenBalls.Split(',');
 		// Matching compares the ball index as text against each list entry.
-		int P = System.Array.IndexOf (N, GameData.UserData.UserBall.ToString ());
+		int position = System.Array.IndexOf (openBalls, GameData.UserData.UserBall.ToString ());
 
 		if (next) {
-			if (P < N.Length - 1) {
-				P++;
+			if (position < openBalls.Length - 1) {
+				position++;
 			} else {
-				P = 0;
+				position = 0;
 			}
 		} else {
-			if (P > 0) {
-				P--;
+			if (position > 0) {
+				position--;
 			} else {
-				P = N.Length - 1;
+				position = openBalls.Length - 1;
 			}
 		} 
 
 		// Entries must parse as integers and be valid indices into GameData.Balls.
-		GameData.UserData.UserBall = int.Parse(N[P]);
+		GameData.UserData.UserBall = int.Parse(openBalls[position]);
 
 		GuiBall.GetComponent<Renderer>().materials[0].SetTexture("_MainTex", GameData.Balls[GameData.UserData.UserBall].Texture);
 
