@@ -32,7 +32,7 @@ public class GameOverController : MonoBehaviour
 
         Resources.UnloadUnusedAssets();
 
-        ((Image)Canvas.FindChild("BlackEffect").GetComponent<Image>()).DOColor(new Color(0, 0, 0, 0), 1).SetEase(Ease.Linear);
+        Canvas.FindChild("BlackEffect").GetComponent<Image>().DOColor(new Color(0, 0, 0, 0), 1).SetEase(Ease.Linear);
 
         AudioManager.instance.PlayMusic(AudioManager.AmbientMusic.MenuMusic);
 

@@ -243,7 +243,7 @@ public class MenuManager : MonoBehaviour {
 	{
 		ObjectCamera.gameObject.SetActive(false);
         // Parented to the object named "Canvas", not MainCanvas like the other dialogs.
-        GameObject tmpPanel = (GameObject)Instantiate(CollectDialog, GameObject.Find("Canvas").transform, false);
+        GameObject tmpPanel = Instantiate(CollectDialog, GameObject.Find("Canvas").transform, false);
 		tmpPanel.transform.FindChild ("CollectPanel").DOScale (Vector3.one, 0.2f).SetEase (Ease.OutBack).SetDelay (0.5f);
 
 		Transform CollectButton = tmpPanel.transform.FindChild ("CollectPanel").FindChild ("CollectButton");
